@@ -1,0 +1,13 @@
+namespace VALSANO.FuzzyDupesNet
+{
+    /// <summary>
+    /// MRR_IMPORT has value zero; reordering members changes stored numeric values.
+    /// </summary>
+    public enum MergeReturnResults
+    {
+        MRR_IMPORT,
+        MRR_ALL,
+        MRR_DUPES,
+        MRR_CLEANMERGED
+    } //end enum
+} //end namespace
