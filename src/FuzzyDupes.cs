@@ -1900,6 +1900,7 @@ namespace VALSANO.FuzzyDupesNet
                     // 0/1 source flag.
                     case MergeReturnResults.MRR_ALL:
                     case MergeReturnResults.MRR_CLEANMERGED:
+                    case MergeReturnResults.MRR_SUMMARIZED:
                         TR = T.Clone();
                         // new column for return dupeids
                         SafeAddColumn(TR, "FuzzyDupesID", Type.GetType("System.String"));

@@ -8,6 +8,7 @@ namespace VALSANO.FuzzyDupesNet
         MRR_IMPORT,
         MRR_ALL,
         MRR_DUPES,
-        MRR_CLEANMERGED
+        MRR_CLEANMERGED,
+        MRR_SUMMARIZED
     } //end enum
 } //end namespace

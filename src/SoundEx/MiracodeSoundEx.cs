@@ -1,53 +1,99 @@
 /*
- * Builds a key from the code of the first character, then the codes of the next min(len, length of
- * s) minus 2 characters with "0" codes left out, then as many raw characters of s as codes were
- * left out. "Smith" with len 4 gives 2, then 25, and adds nothing more.
+ * Builds a Miracode key: the uppercased first letter, then the ISoundEx digit codes of the later
+ * letters, where a letter after H or W is skipped and a code equal to the last one is collapsed.
+ * The key stops at len characters and is padded with zeros when PadZeros is set. "Robert" with
+ * len 4 gives R163.
  */
 using System.Text;
 
 namespace VALSANO.FuzzyDupesNet.SoundEx
 {
 	/// <summary>
-	/// Implements the Miracode SoundEx algorithm
+	/// This article describes a sound-alike matching procedure known as MiracodeTM.
+	/// It is an effective alternative to the familiar Soundex, popular with librarians
+	/// for many years. MiracodeTM leads to a better sound value which results in a better
+	/// basis for comparison to match names on a sound basis.
 	/// </summary>
-	internal class MiracodeSoundEx	:	ISoundEx
+	internal class MiracodeSoundEx: ISoundEx
 	{
-		#region ISoundex Members
-
-		public override string  GenerateSoundEx(string s, int len, bool PadZeros)
+		/// <summary>
+		/// The first letter is kept as is; each later letter is coded unless the letter before it
+		/// was H or W, and repeated codes are collapsed.
+		/// </summary>
+		public override string GenerateSoundEx(string s, int len, bool PadZeros)
 		{
-			
-			StringBuilder sb = new StringBuilder();
-			int shortTok;
-			if(s.Length > len)
-			{
-				shortTok = len - 2;
-			}
-			else
-			{
-				shortTok = (int) s.Length - 2;
-			}
-			if(shortTok < 0) shortTok = 0;
+			StringBuilder SoundEx = new StringBuilder();
 
-			//Primer digito
-			sb.Append(EncodeChar(s[0]));
-			int nzeroes = 0;
-			//For the rest of it
-			for (int j = 1; j <= shortTok; j++)
+			// An empty input yields an empty code, or only zeros when PadZeros is set.
+			if (s.Length > 0)
 			{
-				if(EncodeChar(s[j]) == "0")
+				// capture the first characater as the sound code
+				SoundEx.Append(char.ToUpper(s[0]));
+
+				// Iterate the work string and assign the numeric values
+				for (int i = 1; i < s.Length && SoundEx.Length < len; i++)
 				{
-					nzeroes++;
-					continue;
+					// substitute the numeric value for the character
+					string s1 = EncodeChar(s[i]);
+					// skip over 'h' and 'w' chars since they are irrelevant
+					switch (char.ToLower(s[i - 1]))
+					{
+						case 'a':
+						case 'e':
+						case 'i':
+						case 'o':
+						case 'u':
+							SoundEx.Append(s1);
+							break;
+						case 'h':
+						case 'w':
+							// no default action - don't want to capture
+							// these letters since they are irrelevant to the sound
+							break;
+						case 'f':
+						case 'p':
+						case 'v':
+						case 'b':
+						case 'c':
+						case 'k':
+						case 's':
+						case 'g':
+						case 'j':
+						case 'q':
+						case 'x':
+						case 'z':
+						case 'd':
+						case 't':
+						case 'l':
+						case 'm':
+						case 'n':
+						case 'r':
+						default:
+							// The first letter is stored as a letter, not a code, so it is encoded
+							// before comparing; this drops a second letter with the same code.
+							if (SoundEx.Length == 1)
+							{
+								if (EncodeChar(SoundEx[SoundEx.Length - 1]) != s1) SoundEx.Append(s1);
+							}
+							else
+							if (SoundEx[SoundEx.Length - 1].ToString() != s1) SoundEx.Append(s1);
+							break;
+					}
 				}
-
-				sb.Append(EncodeChar(s[j]));
 			}
-			if(shortTok >= nzeroes)
-				sb.Append(s.Substring(shortTok - nzeroes + 1, nzeroes));
-			return sb.ToString();
-		}
 
-		#endregion
+			// if desired, pad the remainder of the value with zeros
+			if (PadZeros)
+			{
+				// Pads up to len; the loop above never produces more than len characters.
+				for (int i = SoundEx.Length; i < len; i++)
+				{
+					SoundEx.Append("0");
+				}
+			}
+
+			// return the sound code to the caller
+			return SoundEx.ToString();
+		}
 	}
 }
