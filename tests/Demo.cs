@@ -15,10 +15,12 @@ namespace FuzzyDupesNet.Tests
     {
         /// <summary>About boxes closed so far, with the texts of their labels.</summary>
         public static readonly List<Dictionary<string, string>> AboutBoxes = new List<Dictionary<string, string>>();
-        /// <summary>Other dialogs (message boxes) closed so far, by their text.</summary>
+        /// <summary>Other dialogs (message boxes) closed so far, by their title.</summary>
         public static readonly List<string> OtherDialogs = new List<string>();
         /// <summary>Runs once on the open About box before it closes.</summary>
         public static Action<Form> OnAbout;
+        // True while OnAbout runs: a Run inside it leaves that About box open.
+        static bool busy;
 
         public static T Run<T>(Func<T> operation)
         {
@@ -29,15 +31,18 @@ namespace FuzzyDupesNet.Tests
                 {
                     if (f is AboutForm)
                     {
+                        if (busy) continue;
+                        busy = true;
                         AboutBoxes.Add(Texts(f));
                         var act = OnAbout;
                         OnAbout = null;
                         if (act != null) act(f);
+                        busy = false;
                         f.Close();
                     }
                     else if (f.Modal)
                     {
-                        OtherDialogs.Add(string.Join(" ", Texts(f).Values));
+                        OtherDialogs.Add(f.Text);
                         f.Close();
                     }
                 }
