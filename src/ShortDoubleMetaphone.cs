@@ -57,8 +57,14 @@ namespace VALSANO.FuzzyDupesNet
 						current += 1;
 						break;
 					case 'B':
-						Add("P");
-						current += At(current + 1) == 'B' ? 2 : 1;
+					case 'F':
+					case 'K':
+					case 'N':
+					case 'Q':
+					case 'V':
+						// One code each; a doubled letter is coded once.
+						Add("PFKNKF"["BFKNQV".IndexOf(c)].ToString());
+						current += At(current + 1) == c ? 2 : 1;
 						break;
 					case 'Ç':
 						Add("S");
@@ -79,10 +85,6 @@ namespace VALSANO.FuzzyDupesNet
 							current += StringAt(current, 2, "DT", "DD") ? 2 : 1;
 						}
 						break;
-					case 'F':
-						Add("F");
-						current += At(current + 1) == 'F' ? 2 : 1;
-						break;
 					case 'G':
 						current = DoG(current);
 						break;
@@ -98,10 +100,6 @@ namespace VALSANO.FuzzyDupesNet
 					case 'J':
 						current = DoJ(current);
 						break;
-					case 'K':
-						Add("K");
-						current += At(current + 1) == 'K' ? 2 : 1;
-						break;
 					case 'L':
 						Add("L");
 						current += At(current + 1) == 'L' ? 2 : 1;
@@ -112,10 +110,6 @@ namespace VALSANO.FuzzyDupesNet
 						if ((StringAt(current - 1, 3, "UMB") && (current + 1 == last || StringAt(current + 2, 2, "ER")))
 							|| At(current + 1) == 'M') current += 2;
 						else current += 1;
-						break;
-					case 'N':
-						Add("N");
-						current += At(current + 1) == 'N' ? 2 : 1;
 						break;
 					case 'Ñ':
 						Add("N");
@@ -132,10 +126,6 @@ namespace VALSANO.FuzzyDupesNet
 							Add("P");
 							current += StringAt(current + 1, 1, "P", "B") ? 2 : 1;
 						}
-						break;
-					case 'Q':
-						Add("K");
-						current += At(current + 1) == 'Q' ? 2 : 1;
 						break;
 					case 'R':
 						// A French final R, as in "Rogier", is silent in the primary key.
@@ -164,10 +154,6 @@ namespace VALSANO.FuzzyDupesNet
 							Add("T");
 							current += StringAt(current + 1, 1, "T", "D") ? 2 : 1;
 						}
-						break;
-					case 'V':
-						Add("F");
-						current += At(current + 1) == 'V' ? 2 : 1;
 						break;
 					case 'W':
 						current = DoW(current);

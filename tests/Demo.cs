@@ -70,6 +70,16 @@ namespace FuzzyDupesNet.Tests
             return d;
         }
 
+        public static DataTable People()
+        {
+            return Table(new[] { "Name", "City" },
+                new object[] { "John Smith", "Springfield" },
+                new object[] { "Mary Miller", "Riverside" },
+                new object[] { "Jon Smith", "Springfield" },
+                new object[] { "Peter Brown", "Lakeview" },
+                new object[] { "Marie Miller", "Riverside" });
+        }
+
         public static DataTable Table(string[] columns, params object[][] rows)
         {
             var T = new DataTable("T");

@@ -9,16 +9,6 @@ namespace FuzzyDupesNet.Tests
 {
     public class MatchMergeTests
     {
-        static DataTable People()
-        {
-            return Demo.Table(new[] { "Name", "City" },
-                new object[] { "John Smith", "Springfield" },
-                new object[] { "Mary Miller", "Riverside" },
-                new object[] { "Jon Smith", "Springfield" },
-                new object[] { "Peter Brown", "Lakeview" },
-                new object[] { "Marie Miller", "Riverside" });
-        }
-
         // The second table holds the same fields in the other order.
         static FuzzyDupes Mapped()
         {
@@ -39,17 +29,17 @@ namespace FuzzyDupesNet.Tests
         [Fact]
         public void FuzzyMatch_marks_rows_with_the_first_matching_probe()
         {
-            DataTable R = Demo.Run(() => Mapped().FuzzyMatch(People(), Probes(), 80, 0.3, MatchReturnResults.MAR_ALL));
+            DataTable R = Demo.Run(() => Mapped().FuzzyMatch(Demo.People(), Probes(), 80, 0.3, MatchReturnResults.MAR_ALL));
             Assert.Equal(new object[] { 1, 0, 1, 2, 0 }, Demo.Column(R, "FuzzyMatchID"));
-            Assert.Equal(Demo.Column(People(), "Name"), Demo.Column(R, "Name"));
+            Assert.Equal(Demo.Column(Demo.People(), "Name"), Demo.Column(R, "Name"));
         }
 
         [Fact]
         public void FuzzyMatch_positive_and_negative()
         {
-            DataTable R = Demo.Run(() => Mapped().FuzzyMatch(People(), Probes(), 80, 0.3, MatchReturnResults.MAR_POSITIVE));
+            DataTable R = Demo.Run(() => Mapped().FuzzyMatch(Demo.People(), Probes(), 80, 0.3, MatchReturnResults.MAR_POSITIVE));
             Assert.Equal(new object[] { "John Smith", "Jon Smith", "Peter Brown" }, Demo.Column(R, "Name"));
-            R = Demo.Run(() => Mapped().FuzzyMatch(People(), Probes(), 80, 0.3, MatchReturnResults.MAR_NEGATIVE));
+            R = Demo.Run(() => Mapped().FuzzyMatch(Demo.People(), Probes(), 80, 0.3, MatchReturnResults.MAR_NEGATIVE));
             Assert.Equal(new object[] { "Mary Miller", "Marie Miller" }, Demo.Column(R, "Name"));
             Assert.Equal(new object[] { 0, 0 }, Demo.Column(R, "FuzzyMatchID"));
         }
@@ -112,7 +102,7 @@ namespace FuzzyDupesNet.Tests
         public void Progress_dialogs_of_match_and_merge_carry_their_titles()
         {
             string title = null;
-            var T = People();
+            var T = Demo.People();
             Func<Trigger> capture = () => new Trigger
             {
                 Text = "Mary Miller",

@@ -9,16 +9,6 @@ namespace FuzzyDupesNet.Tests
 {
     public class SearchTests
     {
-        static DataTable People()
-        {
-            return Demo.Table(new[] { "Name", "City" },
-                new object[] { "John Smith", "Springfield" },
-                new object[] { "Mary Miller", "Riverside" },
-                new object[] { "Jon Smith", "Springfield" },
-                new object[] { "Peter Brown", "Lakeview" },
-                new object[] { "Marie Miller", "Riverside" });
-        }
-
         static FuzzyDupes Searcher()
         {
             var FD = new FuzzyDupes();
@@ -39,11 +29,11 @@ namespace FuzzyDupesNet.Tests
         public void DupeSearch_groups_near_duplicates()
         {
             var FD = Searcher();
-            DataTable R = Demo.Run(() => FD.DupeSearch(People(), 80, 0.3, DupeReturnResults.DRR_DUPES));
+            DataTable R = Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_DUPES));
             Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller" }, Groups(R));
             Assert.Equal("FuzzyDupesID", R.Columns[2].ColumnName);
 
-            DataTable All = Demo.Run(() => FD.DupeSearch(People(), 80, 0.3, DupeReturnResults.DRR_ALL));
+            DataTable All = Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_ALL));
             Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller", "Peter Brown" }, Groups(All));
         }
 
@@ -52,20 +42,20 @@ namespace FuzzyDupesNet.Tests
         {
             // Above the similarity of the two Smiths nothing is grouped...
             var FD = Searcher();
-            Assert.Equal(0, Demo.Run(() => FD.DupeSearch(People(), 99, 0.3, DupeReturnResults.DRR_DUPES)).Rows.Count);
+            Assert.Equal(0, Demo.Run(() => FD.DupeSearch(Demo.People(), 99, 0.3, DupeReturnResults.DRR_DUPES)).Rows.Count);
             // ...until a rule makes them equal.
             FD.AddNormalizeRule(0, "JON ", "JOHN ");
-            Assert.Equal(new[] { "John Smith|Jon Smith" }, Groups(Demo.Run(() => FD.DupeSearch(People(), 99, 0.3, DupeReturnResults.DRR_DUPES))));
+            Assert.Equal(new[] { "John Smith|Jon Smith" }, Groups(Demo.Run(() => FD.DupeSearch(Demo.People(), 99, 0.3, DupeReturnResults.DRR_DUPES))));
 
             // Without standard normalization the rule no longer meets the uppercased text.
             FD.SetNormalizeOption(0, false);
-            Assert.Equal(0, Demo.Run(() => FD.DupeSearch(People(), 99, 0.3, DupeReturnResults.DRR_DUPES)).Rows.Count);
+            Assert.Equal(0, Demo.Run(() => FD.DupeSearch(Demo.People(), 99, 0.3, DupeReturnResults.DRR_DUPES)).Rows.Count);
 
             // A cluster threshold that no row reaches finds no candidates.
-            Assert.Equal(0, Demo.Run(() => Searcher().DupeSearch(People(), 80, 5, DupeReturnResults.DRR_DUPES)).Rows.Count);
+            Assert.Equal(0, Demo.Run(() => Searcher().DupeSearch(Demo.People(), 80, 5, DupeReturnResults.DRR_DUPES)).Rows.Count);
 
             // An exact column (weight above 1) that differs vetoes the pair.
-            var T = People();
+            var T = Demo.People();
             T.Rows[2]["City"] = "Shelbyville";
             Assert.Equal(new[] { "Marie Miller|Mary Miller" }, Groups(Demo.Run(() => Searcher().DupeSearch(T, 80, 0.3, DupeReturnResults.DRR_DUPES))));
 
@@ -81,7 +71,7 @@ namespace FuzzyDupesNet.Tests
         {
             var FD = Searcher();
             string title = null;
-            var T = People();
+            var T = Demo.People();
             T.Rows[1]["Name"] = new Trigger
             {
                 Text = "Mary Miller",
@@ -108,7 +98,7 @@ namespace FuzzyDupesNet.Tests
             Assert.Empty(Application.OpenForms.OfType<ProgressForm>());
 
             // The next run starts uncanceled.
-            Assert.NotNull(Demo.Run(() => FD.DupeSearch(People(), 80, 0.3, DupeReturnResults.DRR_DUPES, true, null)));
+            Assert.NotNull(Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_DUPES, true, null)));
             Assert.False(FD.Canceled);
         }
 
@@ -119,14 +109,14 @@ namespace FuzzyDupesNet.Tests
             var seen = new List<int>();
             FuzzyDupes.ProgressChangeEventHandler h = p => seen.Add(p);
             FD.ProgressChange += h;
-            Assert.NotNull(Demo.Run(() => FD.DupeSearch(People(), 80, 0.3, DupeReturnResults.DRR_DUPES)));
+            Assert.NotNull(Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_DUPES)));
             Assert.Equal(100, seen.Last());
             Assert.Contains(20, seen);
             Assert.All(seen, p => Assert.InRange(p, 0, 100));
             FD.ProgressChange -= h;
 
             FD.ProgressChange += p => { if (p > 0) FD.Cancel(); };
-            Assert.Null(Demo.Run(() => FD.DupeSearch(People(), 80, 0.3, DupeReturnResults.DRR_DUPES)));
+            Assert.Null(Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_DUPES)));
             Assert.True(FD.Canceled);
         }
 
@@ -134,7 +124,7 @@ namespace FuzzyDupesNet.Tests
         public void DeleteDupes_keeps_one_row_per_group()
         {
             var FD = Searcher();
-            DataTable R = Demo.Run(() => FD.DupeSearch(People(), 80, 0.3, DupeReturnResults.DRR_ALL));
+            DataTable R = Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_ALL));
             DataTable Clean = Demo.Run(() => FD.DeleteDupes(R, 2, 0, 3, DeleteOrders.DO_KEEP_FIRST, DeleteReturnResults.DER_CLEAN));
             Assert.Equal(new object[] { "John Smith", "Marie Miller", "Peter Brown" }, Demo.Column(Clean, "Name").OrderBy(n => n));
         }
