@@ -80,6 +80,14 @@ namespace FuzzyDupesNet.Tests
                 new object[] { "Marie Miller", "Riverside" });
         }
 
+        // Names grouped by FuzzyDupesID, each group sorted, groups sorted.
+        public static List<string> Groups(DataTable R)
+        {
+            return R.Rows.Cast<DataRow>().GroupBy(r => (string)r["FuzzyDupesID"])
+                .Select(g => string.Join("|", g.Select(r => r["Name"].ToString()).OrderBy(n => n)))
+                .OrderBy(s => s).ToList();
+        }
+
         public static DataTable Table(string[] columns, params object[][] rows)
         {
             var T = new DataTable("T");

@@ -85,9 +85,7 @@ namespace FuzzyDupesNet.Tests
             Assert.Equal(new object[] { 1 }, Demo.Column(R, "FuzzyMergeSource"));
 
             R = Merge(MergeReturnResults.MRR_DUPES);
-            Assert.Equal(new[] { "John Smith|Jon Smith", "Peter Braun|Peter Brown" },
-                R.Rows.Cast<DataRow>().GroupBy(r => r["FuzzyDupesID"])
-                    .Select(g => string.Join("|", g.Select(r => (string)r["Name"]).OrderBy(n => n))).OrderBy(s => s));
+            Assert.Equal(new[] { "John Smith|Jon Smith", "Peter Braun|Peter Brown" }, Demo.Groups(R));
 
             foreach (var mode in new[] { MergeReturnResults.MRR_CLEANMERGED, MergeReturnResults.MRR_SUMMARIZED })
             {

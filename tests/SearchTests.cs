@@ -17,24 +17,16 @@ namespace FuzzyDupesNet.Tests
             return FD;
         }
 
-        // Names grouped by FuzzyDupesID, each group sorted, groups sorted.
-        static List<string> Groups(DataTable R)
-        {
-            return R.Rows.Cast<DataRow>().GroupBy(r => (string)r["FuzzyDupesID"])
-                .Select(g => string.Join("|", g.Select(r => r["Name"].ToString()).OrderBy(n => n)))
-                .OrderBy(s => s).ToList();
-        }
-
         [Fact]
         public void DupeSearch_groups_near_duplicates()
         {
             var FD = Searcher();
             DataTable R = Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_DUPES));
-            Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller" }, Groups(R));
+            Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller" }, Demo.Groups(R));
             Assert.Equal("FuzzyDupesID", R.Columns[2].ColumnName);
 
             DataTable All = Demo.Run(() => FD.DupeSearch(Demo.People(), 80, 0.3, DupeReturnResults.DRR_ALL));
-            Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller", "Peter Brown" }, Groups(All));
+            Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller", "Peter Brown" }, Demo.Groups(All));
         }
 
         [Fact]
@@ -45,7 +37,7 @@ namespace FuzzyDupesNet.Tests
             Assert.Equal(0, Demo.Run(() => FD.DupeSearch(Demo.People(), 99, 0.3, DupeReturnResults.DRR_DUPES)).Rows.Count);
             // ...until a rule makes them equal.
             FD.AddNormalizeRule(0, "JON ", "JOHN ");
-            Assert.Equal(new[] { "John Smith|Jon Smith" }, Groups(Demo.Run(() => FD.DupeSearch(Demo.People(), 99, 0.3, DupeReturnResults.DRR_DUPES))));
+            Assert.Equal(new[] { "John Smith|Jon Smith" }, Demo.Groups(Demo.Run(() => FD.DupeSearch(Demo.People(), 99, 0.3, DupeReturnResults.DRR_DUPES))));
 
             // Without standard normalization the rule no longer meets the uppercased text.
             FD.SetNormalizeOption(0, false);
@@ -57,13 +49,13 @@ namespace FuzzyDupesNet.Tests
             // An exact column (weight above 1) that differs vetoes the pair.
             var T = Demo.People();
             T.Rows[2]["City"] = "Shelbyville";
-            Assert.Equal(new[] { "Marie Miller|Mary Miller" }, Groups(Demo.Run(() => Searcher().DupeSearch(T, 80, 0.3, DupeReturnResults.DRR_DUPES))));
+            Assert.Equal(new[] { "Marie Miller|Mary Miller" }, Demo.Groups(Demo.Run(() => Searcher().DupeSearch(T, 80, 0.3, DupeReturnResults.DRR_DUPES))));
 
             // Groups linked through a shared member merge into one.
             var Chain = Demo.Table(new[] { "Name", "City" },
                 new object[] { "Anna Smithson", "X" }, new object[] { "Bert Jones", "X" },
                 new object[] { "Anna Smithsen", "X" }, new object[] { "Anne Smithsen", "X" });
-            Assert.Equal(new[] { "Anna Smithsen|Anna Smithson|Anne Smithsen" }, Groups(Demo.Run(() => Searcher().DupeSearch(Chain, 90, 0.3, DupeReturnResults.DRR_DUPES))));
+            Assert.Equal(new[] { "Anna Smithsen|Anna Smithson|Anne Smithsen" }, Demo.Groups(Demo.Run(() => Searcher().DupeSearch(Chain, 90, 0.3, DupeReturnResults.DRR_DUPES))));
         }
 
         [Fact]
@@ -79,7 +71,7 @@ namespace FuzzyDupesNet.Tests
             };
             DataTable R = Demo.Run(() => FD.DupeSearch(T, 80, 0.3, DupeReturnResults.DRR_DUPES, true, null));
             Assert.Equal("Duplicate Search", title);
-            Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller" }, Groups(R));
+            Assert.Equal(new[] { "John Smith|Jon Smith", "Marie Miller|Mary Miller" }, Demo.Groups(R));
             Assert.Empty(Application.OpenForms.OfType<ProgressForm>());
 
             // Closing the dialog cancels.
