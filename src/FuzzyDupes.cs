@@ -1057,11 +1057,11 @@ namespace VALSANO.FuzzyDupesNet
                     SO = SortOrders.Ascending;
                 }
 
-                // A MaxColumn of 0 or out of range means all columns, so it is clamped to the last
-                // index.
-                if (MaxColumn == 0 || MaxColumn >= T.Columns.Count)
+                // A MaxColumn of 0 or out of range means all columns, so it becomes the column
+                // count.
+                if (MaxColumn == 0 || MaxColumn > T.Columns.Count)
                 {
-                    MaxColumn = T.Columns.Count - 1;
+                    MaxColumn = T.Columns.Count;
                 }
 
                 if (ReturnResults == DeleteReturnResults.DER_DELETED)
@@ -1200,8 +1200,12 @@ namespace VALSANO.FuzzyDupesNet
                     }
                     else if (ProgressChangeEvent != null)
                     {
-                        // This loop raises 0 for every row instead of a changing percentage.
-                        ProgressChangeEvent.Invoke(0);
+                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / PGI, 100.0);
+                        if (NewPercentDone != OldPercentDone)
+                        {
+                            ProgressChangeEvent.Invoke(NewPercentDone);
+                            OldPercentDone = NewPercentDone;
+                        }
                     }
                     if (bCancel)
                     {
@@ -1950,7 +1954,7 @@ namespace VALSANO.FuzzyDupesNet
                     // Returns only groups with two or more members, rows of the same group
                     // together, with the same 0/1 source flag as above.
                     case MergeReturnResults.MRR_DUPES:
-                        var LLH = new LLHash(iRecordCount, 1);
+                        var LLH = new LLHash(iRecordCount + 1, 1);
 
                         TR = T.Clone();
                         // new column for return dupeids

@@ -43,9 +43,7 @@ namespace VALSANO.FuzzyDupesNet
 				}
 			}
 			if (StandardNormalization) {
-				// A single pass only shrinks each pair of spaces; three or more punctuation marks
-				// in a row still leave double spaces.
-				S = S.Replace("  ", " ");
+				while (S.Contains("  ")) S = S.Replace("  ", " ");
 				S = S.Trim();
 			}
 			if (bNormalized) NormalizeCount++;
@@ -204,8 +202,8 @@ namespace VALSANO.FuzzyDupesNet
 						continue;
 
 					case 'Ý':
-					case 'þ':
-					case 'ÿ':
+					case 'Þ':
+					case 'Ÿ':
 						NNewString.Append('Y');		
 						continue;
 				}

@@ -86,6 +86,7 @@ namespace FuzzyDupesNet.Tests
 
             R = Merge(MergeReturnResults.MRR_DUPES);
             Assert.Equal(new[] { "John Smith|Jon Smith", "Peter Braun|Peter Brown" }, Demo.Groups(R));
+            Assert.Empty(Demo.Run(() => Mapped().FuzzyMerge(Existing().Clone(), Imports().Clone(), 80, 0.3, MergeReturnResults.MRR_DUPES)).Rows);
 
             foreach (var mode in new[] { MergeReturnResults.MRR_CLEANMERGED, MergeReturnResults.MRR_SUMMARIZED })
             {

@@ -105,6 +105,9 @@ namespace FuzzyDupesNet.Tests
             Assert.Equal(100, seen.Last());
             Assert.Contains(20, seen);
             Assert.All(seen, p => Assert.InRange(p, 0, 100));
+            seen.Clear();
+            Demo.Run(() => FD.FuzzyMatch(Demo.People(), Demo.People(), 80, 0.3, MatchReturnResults.MAR_ALL));
+            Assert.Equal(new[] { 0, 20, 40, 60, 80, 100 }, seen.Take(6));
             FD.ProgressChange -= h;
 
             FD.ProgressChange += p => { if (p > 0) FD.Cancel(); };
@@ -130,8 +133,8 @@ namespace FuzzyDupesNet.Tests
             var FD = new FuzzyDupes();
             DataTable R = Demo.Run(() => FD.DeleteDupes(T, 2, 1, 0, DeleteOrders.DO_KEEP_FIRST, DeleteReturnResults.DER_CLEAN));
             Assert.Equal(new object[] { "A", "C", "D" }, Demo.Column(R, "Name"));
-            // MaxColumn 0 copies every column but the last, the group ID.
-            Assert.Equal(2, R.Columns.Count);
+            // MaxColumn 0 copies every column.
+            Assert.Equal(3, R.Columns.Count);
             R = Demo.Run(() => FD.DeleteDupes(T, 2, 1, 0, DeleteOrders.DO_KEEP_LAST, DeleteReturnResults.DER_CLEAN));
             Assert.Equal(new object[] { "B", "C", "E" }, Demo.Column(R, "Name"));
             R = Demo.Run(() => FD.DeleteDupes(T, 2, 1, 0, DeleteOrders.DO_KEEP_FIRST, DeleteReturnResults.DER_DELETED));

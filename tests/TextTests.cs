@@ -24,6 +24,8 @@ namespace FuzzyDupesNet.Tests
             Assert.Equal(StringNormalize.StandardNormalize("Märker"), StringNormalize.StandardNormalize("maerker"));
             Assert.Equal("STRASSE", StringNormalize.StandardNormalize("Straße"));
             Assert.Equal("A U. B", StringNormalize.StandardNormalize("a + b"));
+            Assert.Equal("HAY YOR", StringNormalize.StandardNormalize("Haÿ Þór"));
+            Assert.Equal("SMITH JONES", StringNormalize.Normalize("Smith - Jones", true, null));
             // Rules run in list order on the previous rule's output.
             var NL = new NormalizeList(2);
             NL.Add("a", "b");
@@ -103,8 +105,8 @@ namespace FuzzyDupesNet.Tests
             Assert.Equal("A261", Sdx("Ashcraft", Phonetic.SoundExTypes.KnuthEd2));
             Assert.Equal("A226", Sdx("Ashcraft", Phonetic.SoundExTypes.Simplified));
             Assert.Equal("A226", Sdx("Ashcraft", Phonetic.SoundExTypes.SQLServer));
-            // Miracode skips the letter after H.
-            Assert.Equal("A300", Sdx("Ahmed", Phonetic.SoundExTypes.Miracode));
+            // Miracode codes the letter after H.
+            Assert.Equal("A530", Sdx("Ahmed", Phonetic.SoundExTypes.Miracode));
             Assert.Equal("A530", Sdx("Ahmed", Phonetic.SoundExTypes.KnuthEd2));
             // SQLServer codes the second letter even when it repeats the first one's code...
             Assert.Equal("P123", Sdx("Pfister", Phonetic.SoundExTypes.SQLServer));

@@ -1,6 +1,7 @@
 /*
  * Builds a Miracode key: the uppercased first letter, then the ISoundEx digit codes of the later
- * letters, where a letter after H or W is skipped and a code equal to the last one is collapsed.
+ * letters, where H and W add no code and a code equal to the last one is collapsed, also across
+ * an H or W.
  * The key stops at len characters and is padded with zeros when PadZeros is set. "Robert" with
  * len 4 gives R163.
  */
@@ -17,8 +18,8 @@ namespace VALSANO.FuzzyDupesNet.SoundEx
 	internal class MiracodeSoundEx: ISoundEx
 	{
 		/// <summary>
-		/// The first letter is kept as is; each later letter is coded unless the letter before it
-		/// was H or W, and repeated codes are collapsed.
+		/// The first letter is kept as is; each later letter is coded, H and W add no code, and
+		/// repeated codes are collapsed, also across an H or W.
 		/// </summary>
 		public override string GenerateSoundEx(string s, int len, bool PadZeros)
 		{
@@ -44,11 +45,6 @@ namespace VALSANO.FuzzyDupesNet.SoundEx
 						case 'o':
 						case 'u':
 							SoundEx.Append(s1);
-							break;
-						case 'h':
-						case 'w':
-							// no default action - don't want to capture
-							// these letters since they are irrelevant to the sound
 							break;
 						case 'f':
 						case 'p':
