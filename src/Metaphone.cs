@@ -157,7 +157,7 @@ namespace VALSANO.FuzzyDupesNet
 
 		#region Helper functions
 
-		private static bool IsVowel(char c)
+		internal static bool IsVowel(char c)
 		{
 			c = char.ToUpper(c);
 			switch (c) 

@@ -90,7 +90,7 @@ namespace VALSANO.FuzzyDupesNet
 						break;
 					case 'H':
 						// H is kept only between a vowel (or the start) and a vowel.
-						if ((current == 0 || IsVowel(At(current - 1))) && IsVowel(At(current + 1)))
+						if ((current == 0 || Metaphone.IsVowel(At(current - 1))) && Metaphone.IsVowel(At(current + 1)))
 						{
 							Add("H");
 							current += 2;
@@ -193,7 +193,7 @@ namespace VALSANO.FuzzyDupesNet
 		private int DoC(int current)
 		{
 			// Germanic "ACH", as in "Bacher" or "Macher", but not "Bachelor".
-			if (current > 1 && !IsVowel(At(current - 2)) && StringAt(current - 1, 3, "ACH")
+			if (current > 1 && !Metaphone.IsVowel(At(current - 2)) && StringAt(current - 1, 3, "ACH")
 				&& At(current + 2) != 'I' && (At(current + 2) != 'E' || StringAt(current - 2, 6, "BACHER", "MACHER")))
 			{
 				Add("K");
@@ -285,7 +285,7 @@ namespace VALSANO.FuzzyDupesNet
 		{
 			if (At(current + 1) == 'H')
 			{
-				if (current > 0 && !IsVowel(At(current - 1)))
+				if (current > 0 && !Metaphone.IsVowel(At(current - 1)))
 				{
 					Add("K");
 					return current + 2;
@@ -316,7 +316,7 @@ namespace VALSANO.FuzzyDupesNet
 			}
 			if (At(current + 1) == 'N')
 			{
-				if (current == 1 && IsVowel(At(0)) && !slavoGermanic) Add("KN");
+				if (current == 1 && Metaphone.IsVowel(At(0)) && !slavoGermanic) Add("KN");
 				else if (!StringAt(current + 2, 2, "EY") && At(current + 1) != 'Y' && !slavoGermanic) Add("N");
 				else Add("KN");
 				return current + 2;
@@ -362,7 +362,7 @@ namespace VALSANO.FuzzyDupesNet
 				else Add("J");
 				return current + 1;
 			}
-			if (current == 0 || (IsVowel(At(current - 1)) && !slavoGermanic && (At(current + 1) == 'A' || At(current + 1) == 'O'))
+			if (current == 0 || (Metaphone.IsVowel(At(current - 1)) && !slavoGermanic && (At(current + 1) == 'A' || At(current + 1) == 'O'))
 				|| current == last)
 			{
 				Add("J");
@@ -429,9 +429,9 @@ namespace VALSANO.FuzzyDupesNet
 				return current + 2;
 			}
 			// An initial W before a vowel, or WH, codes as A.
-			if (current == 0 && (IsVowel(At(current + 1)) || StringAt(current, 2, "WH"))) Add("A");
+			if (current == 0 && (Metaphone.IsVowel(At(current + 1)) || StringAt(current, 2, "WH"))) Add("A");
 			// Polish "Filipowicz" and the silent W of "Arnow" add nothing to the primary key.
-			if ((current == last && IsVowel(At(current - 1)))
+			if ((current == last && Metaphone.IsVowel(At(current - 1)))
 				|| StringAt(current - 1, 5, "EWSKI", "EWSKY", "OWSKI", "OWSKY") || StringAt(0, 3, "SCH"))
 			{
 				return current + 1;
@@ -465,20 +465,6 @@ namespace VALSANO.FuzzyDupesNet
 			if (start < 0 || start + len > word.Length) return false;
 			string S = word.Substring(start, len);
 			return Array.IndexOf(list, S) >= 0;
-		}
-
-		private static bool IsVowel(char c)
-		{
-			switch (c)
-			{
-				case 'A':
-				case 'E':
-				case 'I':
-				case 'O':
-				case 'U':
-				case 'Y': return true;
-				default: return false;
-			}
 		}
 
 		#endregion
