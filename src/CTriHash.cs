@@ -246,6 +246,15 @@ namespace VALSANO.FuzzyDupesNet
         public void SetItem(string Key, IntArray Value)
         {
             int Ndx = GetSlotIndex(Key, true, 0, 0);
+            // As in Add, an empty key gets no slot, and a new slot gets its list here.
+            if (Ndx < 0)
+            {
+                return;
+            }
+            if (slotTable[Ndx].Value == null)
+            {
+                slotTable[Ndx].Value = new IntArray(Value.Count);
+            }
             slotTable[Ndx].Value.AddRange(Value.GetRange(0, Value.Count));
         }
 

@@ -14,14 +14,12 @@ namespace VALSANO.FuzzyDupesNet
 			}
 		}
 
-		/// <summary>
-		/// Value2 is accepted but never stored, so the new item keeps an empty Value2.
-		/// </summary>
 		public void Add(string FieldName, string Value1, string Value2, double Weight, bool CompareNull)
 		{
             FieldItem FI = new FieldItem();
 			FI.FieldName	= FieldName;
 			FI.Value1		= Value1;
+			FI.Value2		= Value2;
 			FI.Weight		= Weight;
 			FI.CompareNull = CompareNull;
 
@@ -30,7 +28,7 @@ namespace VALSANO.FuzzyDupesNet
 
 		/// <summary>
 		/// Grows the list with empty items until index exists, then overwrites in place; FieldName
-		/// and Value2 stay unchanged.
+		/// stays unchanged.
 		/// </summary>
 		public void AddAt(int index, string Value1, string Value2, double Weight, bool CompareNull)
 		{
@@ -40,6 +38,7 @@ namespace VALSANO.FuzzyDupesNet
 			}
             FieldItem FI = this[index];
 			FI.Value1	= Value1;
+			FI.Value2	= Value2;
 			FI.Weight	= Weight;
 			FI.CompareNull = CompareNull;
 		}

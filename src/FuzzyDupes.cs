@@ -198,7 +198,8 @@ namespace VALSANO.FuzzyDupesNet
         public double ListCalcDiff()
         {
             // Counts contributing fields. If none contribute, for example all values are empty and
-            // CompareNull is off, the result is 0 rather than a division by zero.
+            // CompareNull is off, or only fuzzy fields of weight 0 do, the result is 0 rather than
+            // a division by zero.
             int n = 0;
             double dw = 0.0;
             double dr = 0.0;
@@ -262,7 +263,7 @@ namespace VALSANO.FuzzyDupesNet
             }
             // Example: one exact field that agrees gives (50, 0.5), and a fuzzy field with weight
             // 1 and score 80 gives (80, 1). The result is 130 / 1.5 ≈ 86.7.
-            if (n == 0)
+            if (n == 0 || dw == 0)
             {
                 dr = 0;
             }
@@ -336,7 +337,7 @@ namespace VALSANO.FuzzyDupesNet
                     }
                 }
             }
-            if (n == 0)
+            if (n == 0 || dw == 0)
             {
                 dr = 0;
             }

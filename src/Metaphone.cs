@@ -1,8 +1,8 @@
 /*
  * Produces a SoundEx-style digit key. The input is uppercased, trailing S characters are removed
  * and some leading letters are rewritten. The first letter is kept, and later characters are coded
- * as digits with context rules for D, T, L, M, N and R. Codes are written into the string's own
- * characters through a pointer, at a position j that never passes the scan position n, so
+ * as digits with context rules for D, T, L, M, N and R. Codes are written into a copy of the
+ * string through a pointer, at a position j that never passes the scan position n, so
  * characters still to be read are never overwritten by codes.
  */
 using System;
@@ -65,6 +65,8 @@ namespace VALSANO.FuzzyDupesNet
 				}
 			}
 			string s = "";
+			// ToUpper may hand back the caller's own string, which must not be written to.
+			name = new string(name.ToCharArray());
 			fixed(char* nPtr = name) 
 			{
 				for(int n = 0; n < name.Length; n++)

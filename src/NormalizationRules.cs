@@ -6,6 +6,7 @@
  * ordered NormalizeList. DS must be created or loaded before any other call.
  */
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Xml;
 
@@ -17,6 +18,8 @@ namespace VALSANO.FuzzyDupesNet
 	public class NormalizationRules
 	{
 		public DataSet DS;
+		// Formats whose rules AddNormalizeRules is collecting, innermost last.
+		private List<string> OpenFormats = new List<string>();
 
 		public void CreateDataset(){
 			DS = new DataSet("NormalizationRules");
@@ -114,6 +117,7 @@ namespace VALSANO.FuzzyDupesNet
 			//Load recursively...
 			if (DS == null) return(null);
 			NormalizeList NL = new NormalizeList(10);
+			OpenFormats.Clear();
 			if (FormatID1 != "") AddNormalizeRules(ref NL, FormatID1);
 			if (FormatID2 != "") AddNormalizeRules(ref NL, FormatID2);
 			if (FormatID3 != "") AddNormalizeRules(ref NL, FormatID3);
@@ -129,10 +133,13 @@ namespace VALSANO.FuzzyDupesNet
 		/// <summary>
 		/// Works depth-first, adding inherited formats before the format's own rules. If B inherits
 		/// A, A holds a1, and B holds b1 and b2, the list becomes a1, b1, b2. A format reached
-		/// twice contributes its rules twice.
+		/// twice contributes its rules twice, but a format that inherits itself, directly or through
+		/// others, is not entered again while its own rules are still being collected.
 		/// </summary>
 		private void AddNormalizeRules(ref NormalizeList NL, string FormatID){
 			string strFind, strReplace;
+			if (OpenFormats.Contains(FormatID)) return;
+			OpenFormats.Add(FormatID);
             DataRow recFormat = this.DS.Tables["Formats"].Rows.Find(FormatID);
 			//Inherited formats first...
 			if (recFormat != null){
@@ -148,6 +155,7 @@ namespace VALSANO.FuzzyDupesNet
 				strReplace = GetSafeString(drRules["Replace"]);
 				NL.Add(strFind, strReplace);
 			}
+			OpenFormats.Remove(FormatID);
 		}
 		/// <summary>
 		/// Returns false when the format is missing or when its RequiresStandardConversion value is

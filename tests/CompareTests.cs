@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using VALSANO.FuzzyDupesNet;
 using Xunit;
 
@@ -67,6 +68,11 @@ namespace FuzzyDupesNet.Tests
             Assert.Equal(0, Diff(F("", "", 1)));
             // Both sides are normalized, so spellings that normalize alike are equal.
             Assert.Equal(100, Diff(F("Müller", "MUELLER", 2)));
+            // FieldCollection keeps the second value it is given, by name and by index.
+            var FC = new FieldCollection();
+            FC.Add("A", "abc", "abd", 1, false);
+            FC.AddAt(2, "x", "y", 1, false);
+            Assert.Equal(new[] { "abd", "", "y" }, FC.Select(f => f.Value2));
         }
 
         [Fact]

@@ -72,6 +72,9 @@ namespace FuzzyDupesNet.Tests
                 Assert.Equal(new[] { "a1=", "b1=x", "b2=y" }, Loaded.GetNormalizeList("B").Select(i => i.Find + "=" + i.Replace));
                 Assert.Equal(new[] { "a1", "a1", "b1", "b2" }, Loaded.GetNormalizeList("A", "B").Select(i => i.Find));
                 Assert.Empty(Loaded.GetNormalizeList("Z"));
+                // A and B inherit each other: each adds its rules once.
+                Loaded.DS.Tables["Formats"].Rows.Find("A")["Inherits1"] = "B";
+                Assert.Equal(new[] { "b1", "b2", "a1" }, Loaded.GetNormalizeList("A").Select(i => i.Find));
                 Assert.True(Loaded.GetRequiresStandard("A"));
                 Assert.False(Loaded.GetRequiresStandard("B"));
                 Assert.False(Loaded.GetRequiresStandard("Z"));
