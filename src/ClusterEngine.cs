@@ -66,7 +66,7 @@ namespace VALSANO.FuzzyDupesNet
                 for (int i = 0; i < L; i++)
                 {
                     tri = S.Substring(i, 3);
-                    currList = (IntArray)trihash.GetItem(c + tri);
+                    currList = trihash.GetItem(c + tri);
                     if (currList != null)
                     {
                         TrigramChecked += currList.Count;

@@ -85,7 +85,7 @@ namespace VALSANO.FuzzyDupesNet
         /// </summary>
         public double Simil(string S1, string S2)
         {
-            return (double)simil.g_simil(S1, S2);
+            return simil.g_simil(S1, S2);
         }
 
         public string Normalize(string S)
@@ -255,7 +255,7 @@ namespace VALSANO.FuzzyDupesNet
                         {
                             n += 1;
                             dw += FI.Weight;
-                            dr += ((double)simil.g_simil(FI.Value1, FI.Value2)) * FI.Weight;
+                            dr += simil.g_simil(FI.Value1, FI.Value2) * FI.Weight;
                             DeepMatchCount += 1;
                         }
                     }
@@ -331,7 +331,7 @@ namespace VALSANO.FuzzyDupesNet
                         {
                             n += 1;
                             dw += FI.Weight;
-                            dr += (double)simil.g_simil(FI.Value1, FI.Value2) * FI.Weight;
+                            dr += simil.g_simil(FI.Value1, FI.Value2) * FI.Weight;
                             DeepMatchCount += 1;
                         }
                     }
@@ -1149,7 +1149,7 @@ namespace VALSANO.FuzzyDupesNet
                 if (ShowProgress)
                 {
                     P = new ProgressForm();
-                    P.Text = VALSANO.FuzzyDupesNet.Properties.Resources.DlgTitleMatch;
+                    P.Text = Properties.Resources.DlgTitleMatch;
                     P.StartTimer();
                     P.Show(ParentForm);
                     P.Update();
@@ -1536,7 +1536,7 @@ namespace VALSANO.FuzzyDupesNet
                 if (ShowProgress)
                 {
                     P = new ProgressForm();
-                    P.Text = VALSANO.FuzzyDupesNet.Properties.Resources.DlgTitleMerge;
+                    P.Text = Properties.Resources.DlgTitleMerge;
                     P.StartTimer();
                     P.Show(ParentForm);
                     P.Update();
@@ -2100,7 +2100,7 @@ namespace VALSANO.FuzzyDupesNet
                         {
 
                             Keys = null;
-                            throw new Exception(VALSANO.FuzzyDupesNet.Properties.Resources.ErrNotDistinct);
+                            throw new Exception(Properties.Resources.ErrNotDistinct);
                         }
                         Keys.Add(V, null);
                     }

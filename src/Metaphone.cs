@@ -78,7 +78,7 @@ namespace VALSANO.FuzzyDupesNet
 						else continue; 
 					}
 					char d;
-					if (n+1 < name.Length) d = *(char*)(nPtr + n + 1);
+					if (n+1 < name.Length) d = *(nPtr + n + 1);
 					else d = '\0'; //Unallocated
 					switch (c) 
 					{ // Scan name and append to code
@@ -112,7 +112,7 @@ namespace VALSANO.FuzzyDupesNet
 							{
 								// M or N before D or G overwrites that next letter with itself, so
 								// the D or G also codes 5 and is dropped as a repeat.
-								if(n + 1 < name.Length) *(char*)(nPtr + n + 1) = *(nPtr + n);
+								if(n + 1 < name.Length) *(nPtr + n + 1) = *(nPtr + n);
 							}
 							code = '5';
 							break;
@@ -131,7 +131,7 @@ namespace VALSANO.FuzzyDupesNet
 					// current code instead, so a letter sharing the first letter's code right
 					// after it is not repeated. With PadZeros and length 4, "KNIGHTS" becomes
 					// NIGHT, then N2, N23, and is padded to N230.
-					p = *(char*)(nPtr + j - 1); if (j == 1) p = code;
+					p = *(nPtr + j - 1); if (j == 1) p = code;
 					if (j >= length) break;
 				}
 				if(PadZeros) 

@@ -57,7 +57,7 @@ namespace VALSANO.FuzzyDupesNet
 			if(Normalize) S = Strings.String2AlphaNumeric(S);
 			// sdx stays null for a value outside the four cases, and the call below then throws
 			// NullReferenceException.
-			ISoundEx sdx = default(ISoundEx);
+			ISoundEx sdx = null;
 			switch(SoundExType)
 			{
 				case SoundExTypes.Simplified:

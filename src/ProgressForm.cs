@@ -455,7 +455,7 @@ namespace VALSANO.FuzzyDupesNet
 			TimeSpan T = DateTime.Now - LastProgress;
 			if (Force || (T.TotalMilliseconds > 500))
 			{
-				double PercentDone = (double)CurrentValue * 100 / (double)MaxValue;
+				double PercentDone = (double)CurrentValue * 100 / MaxValue;
 				PB.Minimum = 0;
 				PB.Maximum = MaxValue;
 				// Minimum and Maximum are set first so that Value is range-checked against the new
