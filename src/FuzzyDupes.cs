@@ -999,10 +999,6 @@ namespace VALSANO.FuzzyDupesNet
                 GC.Collect();
                 return TR;
             }
-            catch (OutOfMemoryException Exc)
-            {
-                throw Exc;
-            }
             finally
             {
                 if (P != null)
@@ -1046,40 +1042,33 @@ namespace VALSANO.FuzzyDupesNet
 
             DataTable TR = null;
 
-            try
+            SortOrders SO;
+            if (DeleteOrder == DeleteOrders.DO_KEEP_LAST)
             {
-                SortOrders SO;
-                if (DeleteOrder == DeleteOrders.DO_KEEP_LAST)
-                {
-                    SO = SortOrders.Descending;
-                }
-                else
-                {
-                    SO = SortOrders.Ascending;
-                }
-
-                // A MaxColumn of 0 or out of range means all columns, so it becomes the column
-                // count.
-                if (MaxColumn == 0 || MaxColumn > T.Columns.Count)
-                {
-                    MaxColumn = T.Columns.Count;
-                }
-
-                if (ReturnResults == DeleteReturnResults.DER_DELETED)
-                {
-                    TR = DistinctDataTable.DeleteDupes(T, FIDColumnIndex, SortColumnIndex, SO, MaxColumn);
-                }
-                else
-                {
-                    TR = DistinctDataTable.CleanDupes(T, FIDColumnIndex, SortColumnIndex, SO, MaxColumn);
-                }
-
-                return TR;
+                SO = SortOrders.Descending;
             }
-            catch (OutOfMemoryException Exc)
+            else
             {
-                throw Exc;
+                SO = SortOrders.Ascending;
             }
+
+            // A MaxColumn of 0 or out of range means all columns, so it becomes the column
+            // count.
+            if (MaxColumn == 0 || MaxColumn > T.Columns.Count)
+            {
+                MaxColumn = T.Columns.Count;
+            }
+
+            if (ReturnResults == DeleteReturnResults.DER_DELETED)
+            {
+                TR = DistinctDataTable.DeleteDupes(T, FIDColumnIndex, SortColumnIndex, SO, MaxColumn);
+            }
+            else
+            {
+                TR = DistinctDataTable.CleanDupes(T, FIDColumnIndex, SortColumnIndex, SO, MaxColumn);
+            }
+
+            return TR;
         }
 
         public DataTable FuzzyMatch(DataTable T, DataTable TMatch, double Threshold, double ClusterThreshold, MatchReturnResults ReturnResults)
@@ -1442,10 +1431,6 @@ namespace VALSANO.FuzzyDupesNet
                 }
                 GC.Collect();
                 return TR;
-            }
-            catch (OutOfMemoryException Exc)
-            {
-                throw Exc;
             }
             finally
             {
@@ -2037,10 +2022,6 @@ namespace VALSANO.FuzzyDupesNet
                 GC.Collect();
                 return TR;
             }
-            catch (OutOfMemoryException Exc)
-            {
-                throw Exc;
-            }
             finally
             {
                 if (P != null)
@@ -2079,64 +2060,57 @@ namespace VALSANO.FuzzyDupesNet
 
             var TR = T.Clone();
 
-            try
-            {
-                var Keys = new Hashtable(MatchColumnCount);
+            var Keys = new Hashtable(MatchColumnCount);
 
-                // Setup compare table forward index table
-                object V = null;
-                for (RowCount = 0; RowCount < TMatchRowCount; RowCount++)
+            // Setup compare table forward index table
+            object V = null;
+            for (RowCount = 0; RowCount < TMatchRowCount; RowCount++)
+            {
+
+                V = TMatch.Rows[RowCount][MatchColumnIndex];
+                // DBNull and empty-text keys in TMatch are not stored, so such T rows never
+                // count as positive.
+                if ((V != null) && V.ToString().Length > 0)
                 {
 
-                    V = TMatch.Rows[RowCount][MatchColumnIndex];
-                    // DBNull and empty-text keys in TMatch are not stored, so such T rows never
-                    // count as positive.
-                    if ((V != null) && V.ToString().Length > 0)
+                    // Keys in TMatch must be unique. A repeated key aborts the whole call with
+                    // ErrNotDistinct.
+                    if (Keys.ContainsKey(V))
                     {
 
-                        // Keys in TMatch must be unique. A repeated key aborts the whole call with
-                        // ErrNotDistinct.
-                        if (Keys.ContainsKey(V))
-                        {
-
-                            Keys = null;
-                            throw new Exception(Properties.Resources.ErrNotDistinct);
-                        }
-                        Keys.Add(V, null);
+                        Keys = null;
+                        throw new Exception(Properties.Resources.ErrNotDistinct);
                     }
+                    Keys.Add(V, null);
                 }
-
-                var Found = 0;
-
-                var Ok = false;
-                for (var Rn = 0; Rn < PGI; Rn++)
-                {
-
-                    switch (ReturnResult)
-                    {
-                        case ExactMatchReturnResults.MAR_NEGATIVE:
-                            Ok = !Keys.ContainsKey(T.Rows[Rn][MatchColumnIndex]);
-                            break;
-                        case ExactMatchReturnResults.MAR_POSITIVE:
-                            Ok = Keys.ContainsKey(T.Rows[Rn][MatchColumnIndex]);
-                            break;
-                    }
-
-                    if (Ok)
-                    {
-                        TR.Rows.Add(T.Rows[Rn].ItemArray);
-                        Found += 1;
-                    }
-                }
-
-                Keys = null;
-
-                return TR;
             }
-            catch (OutOfMemoryException Exc)
+
+            var Found = 0;
+
+            var Ok = false;
+            for (var Rn = 0; Rn < PGI; Rn++)
             {
-                throw Exc;
+
+                switch (ReturnResult)
+                {
+                    case ExactMatchReturnResults.MAR_NEGATIVE:
+                        Ok = !Keys.ContainsKey(T.Rows[Rn][MatchColumnIndex]);
+                        break;
+                    case ExactMatchReturnResults.MAR_POSITIVE:
+                        Ok = Keys.ContainsKey(T.Rows[Rn][MatchColumnIndex]);
+                        break;
+                }
+
+                if (Ok)
+                {
+                    TR.Rows.Add(T.Rows[Rn].ItemArray);
+                    Found += 1;
+                }
             }
+
+            Keys = null;
+
+            return TR;
         }
 
         /// <summary>

@@ -76,28 +76,20 @@ namespace VALSANO.FuzzyDupesNet
 		}
 
 		public void SafeFormats(string Filename){
-			try {
-				DS.WriteXml(Filename, XmlWriteMode.WriteSchema);
-			} catch (Exception ) {
-				throw;
-			}
+			DS.WriteXml(Filename, XmlWriteMode.WriteSchema);
 		}
 
 		public void LoadFormats(string Filename){
-			// DS is replaced before reading, so if reading fails the exception is rethrown and DS
-			// is left as an empty DataSet.
+			// DS is replaced before reading, so if reading fails the exception reaches the caller
+			// and DS is left as an empty DataSet.
 			this.DS = new DataSet();
-			try {
-				XmlReaderSettings settings = new XmlReaderSettings();
-				// DTD processing is prohibited and no resolver is set, so a file with a DOCTYPE
-				// throws and no external resources are fetched.
-				settings.DtdProcessing = DtdProcessing.Prohibit;
-				settings.XmlResolver = null;
-				using (XmlReader reader = XmlReader.Create(Filename, settings)) {
-					this.DS.ReadXml(reader, XmlReadMode.ReadSchema);
-				}
-			} catch (Exception ) {
-				throw;
+			XmlReaderSettings settings = new XmlReaderSettings();
+			// DTD processing is prohibited and no resolver is set, so a file with a DOCTYPE
+			// throws and no external resources are fetched.
+			settings.DtdProcessing = DtdProcessing.Prohibit;
+			settings.XmlResolver = null;
+			using (XmlReader reader = XmlReader.Create(Filename, settings)) {
+				this.DS.ReadXml(reader, XmlReadMode.ReadSchema);
 			}
 		}
 
