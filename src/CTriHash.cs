@@ -84,14 +84,11 @@ namespace VALSANO.FuzzyDupesNet
         /// </summary>
         private void ExpandSlotTable(int numEls)
         {
-            int Ndx = 0;
-            int i = 0;
-            int j = 0;
-            j = slotTable.GetUpperBound(0);
-            Ndx = j + 1;
+            int j = slotTable.GetUpperBound(0);
+            int Ndx = j + 1;
             System.Array.Resize(ref slotTable, j + numEls);
             j = slotTable.GetUpperBound(0);
-            for (i = Ndx; i < j; i++)
+            for (int i = Ndx; i < j; i++)
             {
                 slotTable[i].nextItem = i + 1;
             }
@@ -138,14 +135,10 @@ namespace VALSANO.FuzzyDupesNet
                 LastNdx = Index;
                 Index = slotTable[Index].nextItem;
             }
-            if ((Index == 0 && Create != false))
+            if (Index == 0 && Create)
             {
                 Index = GetFreeSlot();
                 PrepareSlot(Index, Key, HCode, LastNdx);
-            }
-            else
-            {
-                Create = false;
             }
             return Index;
         }
@@ -201,17 +194,13 @@ namespace VALSANO.FuzzyDupesNet
 
         public void Add(string Key, int Value)
         {
-            int Ndx = 0;
-            bool blnCreate = true;
-            IntArray temp = null;
-
-            Ndx = GetSlotIndex(Key, blnCreate, 0, 0);
+            int Ndx = GetSlotIndex(Key, true, 0, 0);
             // An empty key gets no slot, so it is ignored.
             if (Ndx < 0)
             {
                 return;
             }
-            temp = slotTable[Ndx].Value;
+            IntArray temp = slotTable[Ndx].Value;
             if (temp == null)
             {
                 temp = new IntArray(1);
@@ -226,9 +215,8 @@ namespace VALSANO.FuzzyDupesNet
 
         public IntArray GetItem(string Key)
         {
-            int Ndx = 0;
+            int Ndx = GetSlotIndex(Key, false, 0, 0);
             IntArray ret = null;
-            Ndx = GetSlotIndex(Key, false, 0, 0);
             if (Ndx > 0)
             {
                 ret = slotTable[Ndx].Value;
@@ -238,9 +226,7 @@ namespace VALSANO.FuzzyDupesNet
 
         public IntArray GetItemByIndex(int ndx)
         {
-            IntArray ret = null;
-            ret = slotTable[hashTbl[ndx]].Value;
-            return ret;
+            return slotTable[hashTbl[ndx]].Value;
         }
 
         public void SetItem(string Key, IntArray Value)
@@ -260,10 +246,9 @@ namespace VALSANO.FuzzyDupesNet
 
         public void Remove(string Key)
         {
-            int Ndx = 0;
             int HCode = 0;
             int LastNdx = 0;
-            Ndx = GetSlotIndex(Key, false, ref HCode, ref LastNdx);
+            int Ndx = GetSlotIndex(Key, false, ref HCode, ref LastNdx);
             if (Ndx <= 0)
             {
                 return;

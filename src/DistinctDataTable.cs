@@ -51,8 +51,7 @@ namespace VALSANO.FuzzyDupesNet
             // schema is returned.
             if (drs != null &&  drs.Length > 1) //Do we have records
             {
-                System.Object val;
-                val = drs[0][FieldName]; //Value of the current record
+                System.Object val = drs[0][FieldName]; //Value of the current record
                 DataRow newRow;
                 int currRowCnt = 0;
 
@@ -136,8 +135,7 @@ namespace VALSANO.FuzzyDupesNet
             // Unlike DeleteDupes, a single row is kept, because it is its own distinct value.
             if (drs != null && drs.Length > 0) //Do we have records
             {
-                System.Object val;
-                val = drs[0][FieldName]; //Value of the current record
+                System.Object val = drs[0][FieldName]; //Value of the current record
                 DataRow newRow;
                 int currRowCnt = 0;
 

@@ -460,7 +460,7 @@ namespace VALSANO.FuzzyDupesNet
             {
                 return S;
             }
-            for (i = (n - 1); i > 0; i += -1)
+            for (i = n - 1; i > 0; i--)
             {
                 if (S[i] != '0')
                 {
@@ -483,12 +483,10 @@ namespace VALSANO.FuzzyDupesNet
         /// </summary>
         public void AboutBox(Form ParentForm)
         {
-            AboutForm F;
-            F = new AboutForm(pLicenseHolder);
+            AboutForm F = new AboutForm(pLicenseHolder);
 
             F.ShowDialog(ParentForm);
             F.Dispose();
-            F = null;
         }
 
         /// <summary>
@@ -529,7 +527,7 @@ namespace VALSANO.FuzzyDupesNet
                             throw;
                         }
                     }
-                } while (!(ok == true || i >= 100));
+                } while (!ok && i < 100);
             }
         }
         /// <summary>
@@ -626,7 +624,6 @@ namespace VALSANO.FuzzyDupesNet
                 // strings.
                 for (RowCount = 0; RowCount < PGI; RowCount++)
                 {
-                    k = 0;
                     for (i = 0; i < ColumnCount; i++)
                     { //store Grams of column field...
                         if (ColumnOptions[i].bCluster || ColumnOptions[i].bDupeSearch)
@@ -642,7 +639,6 @@ namespace VALSANO.FuzzyDupesNet
                                 // The column index is passed as a byte, which works because at
                                 // most 255 columns are configurable.
                                 E.String2TriHash(SRow, RowCount, (byte)i);
-                                k += 1;
                             }
                             WTable.SetItem(RowCount, i, SRow);
                         }
@@ -987,7 +983,6 @@ namespace VALSANO.FuzzyDupesNet
                             }
                         }
                     }
-                    LLH = null;
                 }
 
                 if (P != null)
@@ -1150,13 +1145,10 @@ namespace VALSANO.FuzzyDupesNet
 
                 var E = new ClusterEngine(PGI);
 
-                int k = 0;
-
                 // Pass 1 matches DupeSearch, and additionally gives every row a match ID of 0,
                 // meaning unmatched.
                 for (RowCount = 0; RowCount < PGI; RowCount++)
                 {
-                    k = 0;
                     for (i = 0; i < ColumnCount; i++)
                     { //store Grams of column field...
                         if (ColumnOptions[i].bCluster || ColumnOptions[i].bDupeSearch)
@@ -1170,7 +1162,6 @@ namespace VALSANO.FuzzyDupesNet
                             if (ColumnOptions[i].bCluster)
                             {
                                 E.String2TriHash(SRow, RowCount, (byte)i);
-                                k += 1;
                             }
                             WTable.SetItem(RowCount, i, SRow);
 
@@ -1390,7 +1381,6 @@ namespace VALSANO.FuzzyDupesNet
                 GC.Collect();
 
                 var bC = false;
-                var CFound = 0;
                 // Filters T by match state: MAR_ALL returns every row, MAR_NEGATIVE only unmatched
                 // rows (ID 0), MAR_POSITIVE only matched rows.
                 for (i = 0; i < PGI; i++)
@@ -1419,7 +1409,6 @@ namespace VALSANO.FuzzyDupesNet
                         }
                         TRow[TRow.Table.Columns.Count - 1] = WTable.GetIDItem(i);
                         TR.Rows.Add(TRow);
-                        CFound += 1;
                     }
                 }
 
@@ -1539,7 +1528,6 @@ namespace VALSANO.FuzzyDupesNet
                 int j;
                 for (j = 0; j < TRowCount; j++)
                 {
-                    k = 0;
                     for (i = 0; i < ColumnCount; i++)
                     { //store Grams of column field...
                         if (ColumnOptions[i].bCluster || ColumnOptions[i].bDupeSearch)
@@ -1553,7 +1541,6 @@ namespace VALSANO.FuzzyDupesNet
                             if (ColumnOptions[i].bCluster)
                             {
                                 E.String2TriHash(SRow, j, (byte)i);
-                                k += 1;
                             }
                             WTable.SetItem(j, i, SRow);
                         }
@@ -1750,7 +1737,6 @@ namespace VALSANO.FuzzyDupesNet
                                         // Indexing the appended row here lets later TMerge rows
                                         // find it as a candidate.
                                         E.String2TriHash(SRow, iRecordCount, (byte)c);
-                                        k += 1;
                                     }
                                     WTable.SetItem(iRecordCount, c, SRow);
                                 }
@@ -2008,7 +1994,6 @@ namespace VALSANO.FuzzyDupesNet
                                 }
                             }
                         }
-                        LLH = null;
                         break;
 
                 }
@@ -2077,15 +2062,11 @@ namespace VALSANO.FuzzyDupesNet
                     // ErrNotDistinct.
                     if (Keys.ContainsKey(V))
                     {
-
-                        Keys = null;
                         throw new Exception(Properties.Resources.ErrNotDistinct);
                     }
                     Keys.Add(V, null);
                 }
             }
-
-            var Found = 0;
 
             var Ok = false;
             for (var Rn = 0; Rn < PGI; Rn++)
@@ -2104,11 +2085,8 @@ namespace VALSANO.FuzzyDupesNet
                 if (Ok)
                 {
                     TR.Rows.Add(T.Rows[Rn].ItemArray);
-                    Found += 1;
                 }
             }
-
-            Keys = null;
 
             return TR;
         }

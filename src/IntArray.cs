@@ -10,9 +10,7 @@ namespace VALSANO.FuzzyDupesNet
     {
         public IntArray(int capacity)
             : base(capacity)
-
         {
-        Capacity = capacity;
         }
     }
 }

@@ -23,8 +23,6 @@ namespace VALSANO.FuzzyDupesNet
         public NormalizeList(int capacity)
             : base(capacity)
         {
-
-            Capacity = capacity;
         }
 
         public void Add(string Find, string Replace)

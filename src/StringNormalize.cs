@@ -211,7 +211,6 @@ namespace VALSANO.FuzzyDupesNet
 			}
 
 			string S2 = NNewString.ToString();
-			NNewString = null;
 
 			// Runs after the loop, where & and + are still intact because neither is in the
 			// punctuation list; the spaces around them must already be present.
