@@ -213,7 +213,7 @@ namespace VALSANO.FuzzyDupesNet
                 {
                     // Exact-match rule. The constant pair 50 / 0.5 makes an agreeing field act
                     // like a full-score fuzzy field with weight 0.5.
-                    if ((FI.Weight > 1))
+                    if (FI.Weight > 1)
                     {
                         // Empty values are skipped unless CompareNull is set, so a blank on either
                         // side neither helps nor hurts the score.
@@ -231,7 +231,7 @@ namespace VALSANO.FuzzyDupesNet
                             }
                         }
                     }
-                    else if ((FI.Weight < 0))
+                    else if (FI.Weight < 0)
                     {
                         if (FI.CompareNull || (FI.Value1.Length > 0 && FI.Value2.Length > 0))
                         {
@@ -293,7 +293,7 @@ namespace VALSANO.FuzzyDupesNet
 
                 if (FI != null)
                 {
-                    if ((FI.Weight > 1))
+                    if (FI.Weight > 1)
                     {
                         if (FI.CompareNull || (FI.Value1.Length > 0 && FI.Value2.Length > 0))
                         {
@@ -309,7 +309,7 @@ namespace VALSANO.FuzzyDupesNet
                             }
                         }
                     }
-                    else if ((FI.Weight < 0))
+                    else if (FI.Weight < 0)
                     {
                         if (FI.CompareNull || (FI.Value1.Length > 0 && FI.Value2.Length > 0))
                         {
@@ -943,7 +943,7 @@ namespace VALSANO.FuzzyDupesNet
                     for (i = 0; i < PGI; i++)
                     {
                         TR.Rows.Add(T.Rows[i].ItemArray);
-                        if ((WTable.GetIDItem(i) != null))
+                        if (WTable.GetIDItem(i) != null)
                         {
                             TR.Rows[TR.Rows.Count - 1][FIDColumn] = WTable.GetIDItem(i).ToString().ToUpper();
                         }
@@ -962,7 +962,7 @@ namespace VALSANO.FuzzyDupesNet
                     var LLH = new LLHash(PGI, 1);
                     for (i = 0; i < PGI; i++)
                     {
-                        if ((WTable.GetIDItem(i) != null))
+                        if (WTable.GetIDItem(i) != null)
                         {
                             // Keys use the default Guid format and are uppercased only on output.
                             // All IDs come from Guid values, so this changes no grouping.
@@ -1243,7 +1243,7 @@ namespace VALSANO.FuzzyDupesNet
                     }
                     // Same threshold rule as DupeSearch, scaled by the probe's total length and
                     // capped at 255.
-                    var Te = (byte)(Math.Min((D * ClusterThreshold), 255));
+                    var Te = (byte)Math.Min(D * ClusterThreshold, maxOptions);
 
                     mK = 0;
                     if (D > 0)
@@ -1282,7 +1282,7 @@ namespace VALSANO.FuzzyDupesNet
 
                                     }
                                 }
-                                if ((ListCalcDiffEx() >= Threshold))
+                                if (ListCalcDiffEx() >= Threshold)
                                 {
                                     bClustered = true;
                                     iFound += 1;
@@ -1303,12 +1303,12 @@ namespace VALSANO.FuzzyDupesNet
                             }
                         }
                     }
-                    if ((mK > mcCluster))
+                    if (mK > mcCluster)
                     {
                         mcCluster = mK;
                     }
                     bfd += mK;
-                    msCluster = ((bfd * 1.0) / (RowCount + 1));
+                    msCluster = (bfd * 1.0) / (RowCount + 1);
 
                     if (bClustered)
                     {
@@ -1521,7 +1521,7 @@ namespace VALSANO.FuzzyDupesNet
                 }
 
                 // Sized for T plus all of TMerge, because appended rows are trigram-indexed too.
-                var E = new ClusterEngine((TRowCount + TMergeRowCount));
+                var E = new ClusterEngine(TRowCount + TMergeRowCount);
 
                 int k = 0;
 
@@ -1618,7 +1618,7 @@ namespace VALSANO.FuzzyDupesNet
                         }
 
                     }
-                    var bTr = (byte)(Math.Min((iLen * ClusterThreshold), 255));
+                    var bTr = (byte)Math.Min(iLen * ClusterThreshold, maxOptions);
 
                     mK = 0;
                     if (iLen > 0)
@@ -1657,7 +1657,7 @@ namespace VALSANO.FuzzyDupesNet
                                     }
                                 }
 
-                                if ((ListCalcDiffEx() >= Threshold))
+                                if (ListCalcDiffEx() >= Threshold)
                                 {
                                     bClustered = true;
                                     // In summary or clean-merge mode the first match is enough:
@@ -1699,7 +1699,7 @@ namespace VALSANO.FuzzyDupesNet
                             }
                         }
                     }
-                    if ((mK > mcCluster))
+                    if (mK > mcCluster)
                     {
                         mcCluster = mK;
                     }
