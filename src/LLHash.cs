@@ -28,7 +28,7 @@ namespace VALSANO.FuzzyDupesNet
         private int pListSize = 10;
 
         /// <summary>
-        /// Creates a new instance of <see cref="Generics.LLHash()"/>
+        /// Creates a new instance of <see cref="LLHash"/>
         /// </summary>
         public LLHash()
         {
@@ -36,7 +36,7 @@ namespace VALSANO.FuzzyDupesNet
         }
 
         /// <summary>
-        /// Creates a new instance of <see cref="Generics.LLHash()"/> with the
+        /// Creates a new instance of <see cref="LLHash"/> with the
         /// given initial capacity
         /// </summary>
         /// <param name="capacity">Initial capacity</param>
@@ -47,8 +47,8 @@ namespace VALSANO.FuzzyDupesNet
         }
 
         /// <summary>
-        /// Creates a new instance of <see cref="Generics.LLHash()"/> with the
-        /// given initial capacity and the list size of each Listest
+        /// Creates a new instance of <see cref="LLHash"/> with the
+        /// given initial capacity and the list size of each IntArray
         /// </summary>
         /// <param name="capacity">Initial capacity</param>
         /// <param name="listsize">Size of each List in the array</param>

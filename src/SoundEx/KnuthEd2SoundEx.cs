@@ -18,7 +18,7 @@ namespace VALSANO.FuzzyDupesNet.SoundEx
 	{
 
 
-		#region IMyInterface Members
+		#region ISoundEx Members
 		public override string GenerateSoundEx(string s, int len,bool PadZeros)
 		{
 			//****************************************

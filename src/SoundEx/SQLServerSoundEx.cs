@@ -14,7 +14,7 @@ namespace VALSANO.FuzzyDupesNet.SoundEx
 	internal class SQLServerSoundEx:ISoundEx
 	{
 
-		#region IMyInterface Members
+		#region ISoundEx Members
 		public override string GenerateSoundEx(string s, int len,bool PadZeros)
 		{
 			//****************************************

@@ -15,7 +15,7 @@ namespace VALSANO.FuzzyDupesNet.SoundEx
 	internal class SimplifiedSoundEx:ISoundEx
 	{
 
-		#region IMyInterface Members
+		#region ISoundEx Members
 		public override string GenerateSoundEx(string s, int len,bool PadZeros)
 		{
 			//****************************************
