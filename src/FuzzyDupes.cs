@@ -560,9 +560,9 @@ namespace VALSANO.FuzzyDupesNet
             int FIDColumn = ColumnCount;
             string SRow = "";
 
-            var PGI = T.Rows.Count;
+            var TRowCount = T.Rows.Count;
             // An empty table returns before any progress dialog opens or any event is raised.
-            if (PGI == 0)
+            if (TRowCount == 0)
             {
                 return TR;
             }
@@ -572,7 +572,7 @@ namespace VALSANO.FuzzyDupesNet
             double msCluster = 0;
             var bf = 0;
             var bfd = 0;
-            var res = 0;
+            var iClustered = 0;
 
             OldPercentDone = 0;
 
@@ -615,14 +615,14 @@ namespace VALSANO.FuzzyDupesNet
 
                 // Sized to the row count. tribuf has one byte per row and counts shared trigrams
                 // against the current row.
-                var E = new ClusterEngine(PGI);
+                var E = new ClusterEngine(TRowCount);
 
                 int k = 0;
 
                 // Pass 1 normalizes each flagged cell once, indexes the trigrams of cluster
                 // columns, and caches the result in WTable. Pass 2 can then reuse the cached
                 // strings.
-                for (RowCount = 0; RowCount < PGI; RowCount++)
+                for (RowCount = 0; RowCount < TRowCount; RowCount++)
                 {
                     for (i = 0; i < ColumnCount; i++)
                     { //store Grams of column field...
@@ -648,14 +648,14 @@ namespace VALSANO.FuzzyDupesNet
                     {
                         P.NormalizeCount = NormalizeCount;
                         P.TrigramCount = E.TrigramCount;
-                        P.UpdatePercentDone(RowCount, PGI);
+                        P.UpdatePercentDone(RowCount, TRowCount);
                         bCancel = bCancel || P.bCancel;
                     }
                     else if (ProgressChangeEvent != null)
                     {
                         // Percentage of rows processed. Example: row index 49 of 200 gives (50 ×
                         // 100) / 200 = 25.
-                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / PGI, 100.0);
+                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / TRowCount, 100.0);
                         if (NewPercentDone != OldPercentDone)
                         {
                             ProgressChangeEvent.Invoke(NewPercentDone);
@@ -674,7 +674,7 @@ namespace VALSANO.FuzzyDupesNet
                     {
                         P.NormalizeCount = NormalizeCount;
                         P.TrigramCount = E.TrigramCount;
-                        P.UpdatePercentDone(PGI, PGI, true);
+                        P.UpdatePercentDone(TRowCount, TRowCount, true);
                     }
                     else if (ProgressChangeEvent != null)
                     {
@@ -718,7 +718,7 @@ namespace VALSANO.FuzzyDupesNet
                 }
 
                 // Find duplicates
-                for (RowCount = 0; RowCount < PGI; RowCount++)
+                for (RowCount = 0; RowCount < TRowCount; RowCount++)
                 {
                     bClustered = false;
                     bFieldsSet = false;
@@ -726,7 +726,7 @@ namespace VALSANO.FuzzyDupesNet
                     // Clears the per-row counters before String2IDList counts the current row's
                     // trigrams against every indexed row.
                     E.ClearTribuf();
-                    var iL = 0;
+                    var iLen = 0;
 
                     foreach (int iIndex in ClusterColumns)
                     {
@@ -734,27 +734,27 @@ namespace VALSANO.FuzzyDupesNet
                         E.String2IDList(SRow, RowCount, (byte)iIndex);
                         // Total length of this row's cluster strings. It scales the minimum
                         // shared-trigram count below.
-                        iL += SRow.Length;
+                        iLen += SRow.Length;
                     }
-                    // Candidates must share at least iL × ClusterThreshold trigram hits. The value
+                    // Candidates must share at least iLen × ClusterThreshold trigram hits. The value
                     // is capped at 255 because tribuf holds bytes. Example: 40 characters at 0.25
                     // gives a threshold of 10.
-                    var bTr = (byte)Math.Min((int)(iL * ClusterThreshold), maxOptions);
+                    var bTr = (byte)Math.Min((int)(iLen * ClusterThreshold), maxOptions);
 
                     mK = 0;
                     // A row whose cluster fields are all empty is never compared and never
                     // clustered.
-                    if (iL > 0)
+                    if (iLen > 0)
                     {
                         // Reads tribuf through a pinned pointer to avoid a bounds check per
-                        // candidate. Cn stays below PGI, which is the size passed to the
+                        // candidate. Cn stays below TRowCount, which is the size passed to the
                         // ClusterEngine.
                         unsafe
                         {
                             fixed (byte* pTr = E.tribuf)
                             {
                                 int Cn;
-                                for (Cn = 0; Cn < PGI; Cn++)
+                                for (Cn = 0; Cn < TRowCount; Cn++)
                                 {
                                     if (pTr[Cn] >= bTr)
                                     {
@@ -826,7 +826,7 @@ namespace VALSANO.FuzzyDupesNet
                                                     // of all rows for each such pair.
                                                     if (G1 != G2)
                                                     {
-                                                        for (bf = 0; bf < PGI; bf++)
+                                                        for (bf = 0; bf < TRowCount; bf++)
                                                         {
                                                             o1 = WTable.GetIDItem(bf);
                                                             if (o1 != null)
@@ -864,25 +864,25 @@ namespace VALSANO.FuzzyDupesNet
                     {
                         // Counts rows that joined or linked a group in this iteration, as opposed
                         // to iFound, which counts qualifying pairs.
-                        res += 1;
+                        iClustered += 1;
                     }
 
                     if (P != null)
                     {
                         P.NormalizeCount = NormalizeCount;
-                        P.DupeCount = res;
+                        P.DupeCount = iClustered;
                         P.FoundCount = iFound;
                         P.DeepMatchCount = DeepMatchCount;
                         P.ClusterCurrent = mK;
                         P.ClusterMax = mcCluster;
                         P.ClusterAverage = msCluster;
                         P.TrigramChecked = E.TrigramChecked;
-                        P.UpdatePercentDone(RowCount, PGI);
+                        P.UpdatePercentDone(RowCount, TRowCount);
                         bCancel = bCancel || P.bCancel;
                     }
                     else if (ProgressChangeEvent != null)
                     {
-                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / PGI, 100.0);
+                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / TRowCount, 100.0);
                         if (NewPercentDone != OldPercentDone)
                         {
                             ProgressChangeEvent.Invoke(NewPercentDone);
@@ -899,14 +899,14 @@ namespace VALSANO.FuzzyDupesNet
                     if (P != null)
                     {
                         P.NormalizeCount = NormalizeCount;
-                        P.DupeCount = res;
+                        P.DupeCount = iClustered;
                         P.FoundCount = iFound;
                         P.DeepMatchCount = DeepMatchCount;
                         P.ClusterCurrent = mK;
                         P.ClusterMax = mcCluster;
                         P.ClusterAverage = msCluster;
                         P.TrigramChecked = E.TrigramChecked;
-                        P.UpdatePercentDone(PGI, PGI, true);
+                        P.UpdatePercentDone(TRowCount, TRowCount, true);
                     }
                     else if (ProgressChangeEvent != null)
                     {
@@ -940,7 +940,7 @@ namespace VALSANO.FuzzyDupesNet
                 if (ReturnResults == DupeReturnResults.DRR_ALL)
                 {
 
-                    for (i = 0; i < PGI; i++)
+                    for (i = 0; i < TRowCount; i++)
                     {
                         TR.Rows.Add(T.Rows[i].ItemArray);
                         if (WTable.GetIDItem(i) != null)
@@ -959,8 +959,8 @@ namespace VALSANO.FuzzyDupesNet
                     // Otherwise only groups with two or more rows are returned. Rows are bucketed
                     // by their group ID string, and each group's rows are emitted together in
                     // bucket order.
-                    var LLH = new LLHash(PGI, 1);
-                    for (i = 0; i < PGI; i++)
+                    var LLH = new LLHash(TRowCount, 1);
+                    for (i = 0; i < TRowCount; i++)
                     {
                         if (WTable.GetIDItem(i) != null)
                         {
@@ -1092,7 +1092,7 @@ namespace VALSANO.FuzzyDupesNet
             int ColumnCount = T.Columns.Count;
 
             int RowCount;
-            int PGI = T.Rows.Count;
+            int TRowCount = T.Rows.Count;
             int TMatchRowCount = TMatch.Rows.Count;
             string SRow = "";
 
@@ -1108,7 +1108,7 @@ namespace VALSANO.FuzzyDupesNet
             var mK = 0;
             double msCluster = 0;
             var bfd = 0;
-            var res = 0;
+            var iClustered = 0;
 
             OldPercentDone = 0;
 
@@ -1143,11 +1143,11 @@ namespace VALSANO.FuzzyDupesNet
                     ProgressChangeEvent.Invoke(0);
                 }
 
-                var E = new ClusterEngine(PGI);
+                var E = new ClusterEngine(TRowCount);
 
                 // Pass 1 matches DupeSearch, and additionally gives every row a match ID of 0,
                 // meaning unmatched.
-                for (RowCount = 0; RowCount < PGI; RowCount++)
+                for (RowCount = 0; RowCount < TRowCount; RowCount++)
                 {
                     for (i = 0; i < ColumnCount; i++)
                     { //store Grams of column field...
@@ -1176,12 +1176,12 @@ namespace VALSANO.FuzzyDupesNet
                     {
                         P.NormalizeCount = NormalizeCount;
                         P.TrigramCount = E.TrigramCount;
-                        P.UpdatePercentDone(RowCount, PGI);
+                        P.UpdatePercentDone(RowCount, TRowCount);
                         bCancel = bCancel || P.bCancel;
                     }
                     else if (ProgressChangeEvent != null)
                     {
-                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / PGI, 100.0);
+                        var NewPercentDone = (int)Math.Min((RowCount + 1) * 100.0 / TRowCount, 100.0);
                         if (NewPercentDone != OldPercentDone)
                         {
                             ProgressChangeEvent.Invoke(NewPercentDone);
@@ -1200,7 +1200,7 @@ namespace VALSANO.FuzzyDupesNet
                     {
                         P.NormalizeCount = NormalizeCount;
                         P.TrigramCount = E.TrigramCount;
-                        P.UpdatePercentDone(PGI, PGI, true);
+                        P.UpdatePercentDone(TRowCount, TRowCount, true);
                     }
                     else if (ProgressChangeEvent != null)
                     {
@@ -1222,7 +1222,7 @@ namespace VALSANO.FuzzyDupesNet
                     bClustered = false;
                     bFieldsSet = false;
                     E.ClearTribuf();
-                    int D = 0;
+                    int iLen = 0;
 
                     for (i = 0; i < ColumnCount; i++)
                     {
@@ -1238,19 +1238,19 @@ namespace VALSANO.FuzzyDupesNet
                             // -1 as the row means the probe is not itself an indexed row, so no
                             // self-hit has to be skipped.
                             E.String2IDList(SRow, -1, (byte)i);
-                            D += SRow.Length;
+                            iLen += SRow.Length;
                         }
                     }
                     // Same threshold rule as DupeSearch, scaled by the probe's total length and
                     // capped at 255.
-                    var Te = (byte)Math.Min(D * ClusterThreshold, maxOptions);
+                    var bTr = (byte)Math.Min(iLen * ClusterThreshold, maxOptions);
 
                     mK = 0;
-                    if (D > 0)
+                    if (iLen > 0)
                     {
-                        for (var Cn = 0; Cn < PGI; Cn++)
+                        for (var Cn = 0; Cn < TRowCount; Cn++)
                         {
-                            if (E.tribuf[Cn] >= Te)
+                            if (E.tribuf[Cn] >= bTr)
                             {
                                 if (!bFieldsSet)
                                 { // Setup Comparefields
@@ -1312,12 +1312,12 @@ namespace VALSANO.FuzzyDupesNet
 
                     if (bClustered)
                     {
-                        res += 1;
+                        iClustered += 1;
                     }
                     if (P != null)
                     {
                         P.NormalizeCount = NormalizeCount;
-                        P.DupeCount = res;
+                        P.DupeCount = iClustered;
                         P.FoundCount = iFound;
                         P.DeepMatchCount = DeepMatchCount;
                         P.ClusterCurrent = mK;
@@ -1346,7 +1346,7 @@ namespace VALSANO.FuzzyDupesNet
                     if (P != null)
                     {
                         P.NormalizeCount = NormalizeCount;
-                        P.DupeCount = res;
+                        P.DupeCount = iClustered;
                         P.FoundCount = iFound;
                         P.DeepMatchCount = DeepMatchCount;
                         P.ClusterCurrent = mK;
@@ -1383,7 +1383,7 @@ namespace VALSANO.FuzzyDupesNet
                 var bC = false;
                 // Filters T by match state: MAR_ALL returns every row, MAR_NEGATIVE only unmatched
                 // rows (ID 0), MAR_POSITIVE only matched rows.
-                for (i = 0; i < PGI; i++)
+                for (i = 0; i < TRowCount; i++)
                 {
                     int LMi = Convert.ToInt32(WTable.GetIDItem(i));
 
@@ -1483,9 +1483,9 @@ namespace VALSANO.FuzzyDupesNet
             var mK = 0;
             double msCluster = 0;
 
-            var DupeCount = 0;
+            var iFound = 0;
             var mfd = 0;
-            var res = 0;
+            var iClustered = 0;
 
             OldPercentDone = 0;
 
@@ -1666,7 +1666,7 @@ namespace VALSANO.FuzzyDupesNet
                                     if (ReturnResults == MergeReturnResults.MRR_SUMMARIZED || ReturnResults == MergeReturnResults.MRR_CLEANMERGED)
                                     {
                                         bClustered = true;
-                                        DupeCount += 1;
+                                        iFound += 1;
                                         break; // for summary only return first match
                                     }
 
@@ -1684,14 +1684,14 @@ namespace VALSANO.FuzzyDupesNet
                                         MI.FuzzyDupesID = CurrentDupeID;
                                         WTable.SetIDItem(Cn, MI);
                                         bClustered = true;
-                                        DupeCount += 1;
+                                        iFound += 1;
                                     }
                                     else if (MI.FuzzyDupesID != CurrentDupeID)
                                     {
                                         MI.FuzzyDupesID = CurrentDupeID;
                                         WTable.SetIDItem(Cn, MI);
                                         bClustered = true;
-                                        DupeCount += 1;
+                                        iFound += 1;
                                     }
                                 }
 
@@ -1708,7 +1708,7 @@ namespace VALSANO.FuzzyDupesNet
 
                     if (bClustered)
                     {
-                        res += 1;
+                        iClustered += 1;
                     }
 
                     // A probe is appended when nothing matched, and always in MRR_ALL and
@@ -1767,8 +1767,8 @@ namespace VALSANO.FuzzyDupesNet
                     if (P != null)
                     {
                         P.NormalizeCount = NormalizeCount;
-                        P.DupeCount = res;
-                        P.FoundCount = DupeCount;
+                        P.DupeCount = iClustered;
+                        P.FoundCount = iFound;
                         P.DeepMatchCount = DeepMatchCount;
                         P.ClusterCurrent = mK;
                         P.ClusterMax = mcCluster;
@@ -1796,8 +1796,8 @@ namespace VALSANO.FuzzyDupesNet
                     if (P != null)
                     {
                         P.NormalizeCount = NormalizeCount;
-                        P.DupeCount = res;
-                        P.FoundCount = DupeCount;
+                        P.DupeCount = iClustered;
+                        P.FoundCount = iFound;
                         P.DeepMatchCount = DeepMatchCount;
                         P.ClusterCurrent = mK;
                         P.ClusterMax = mcCluster;
@@ -2040,7 +2040,7 @@ namespace VALSANO.FuzzyDupesNet
             int MatchColumnCount = TMatch.Columns.Count;
 
             int RowCount;
-            int PGI = T.Rows.Count;
+            int TRowCount = T.Rows.Count;
             int TMatchRowCount = TMatch.Rows.Count;
 
             var TR = T.Clone();
@@ -2069,7 +2069,7 @@ namespace VALSANO.FuzzyDupesNet
             }
 
             var Ok = false;
-            for (var Rn = 0; Rn < PGI; Rn++)
+            for (var Rn = 0; Rn < TRowCount; Rn++)
             {
 
                 switch (ReturnResult)
