@@ -6,7 +6,6 @@ namespace VALSANO.FuzzyDupesNet
         public byte[] tribuf;
         public long TrigramCount;
         public long TrigramChecked;
-        private int pMaxVal;
 
         /// <summary>
         /// maxval is the largest row id that may be passed in, because tribuf is indexed by id and
@@ -14,7 +13,6 @@ namespace VALSANO.FuzzyDupesNet
         /// </summary>
         public ClusterEngine(int maxval)
         {
-            pMaxVal = maxval;
             trihash = new LLHash(maxval, 1); 
             tribuf = new byte[maxval + 1];
         }

@@ -1843,7 +1843,6 @@ namespace VALSANO.FuzzyDupesNet
                         TR = T.Clone();
                         // new column for return dupeids
                         SafeAddColumn(TR, "FuzzyMergeSource", Type.GetType("System.Int32"));
-                        FIDColumn = ColumnCount;
                         for (RowCount = TRowCount; RowCount <= iRecordCount; RowCount++)
                         {
                             MI = (MergeIDItem)WTable.GetIDItem(RowCount);
@@ -1881,8 +1880,6 @@ namespace VALSANO.FuzzyDupesNet
                         // new column for return dupeids
                         SafeAddColumn(TR, "FuzzyDupesID", Type.GetType("System.String"));
                         SafeAddColumn(TR, "FuzzyMergeSource", Type.GetType("System.Int32"));
-                        FIDColumn = ColumnCount;
-                        LastDupeColumn = ColumnCount + 1;
 
                         for (RowCount = 0; RowCount <= iRecordCount; RowCount++)
                         {
@@ -1932,8 +1929,6 @@ namespace VALSANO.FuzzyDupesNet
                         // new column for return dupeids
                         SafeAddColumn(TR, "FuzzyDupesID", Type.GetType("System.String"));
                         SafeAddColumn(TR, "FuzzyMergeSource", Type.GetType("System.Int32"));
-                        FIDColumn = ColumnCount;
-                        LastDupeColumn = ColumnCount + 1;
 
                         for (i = 0; i <= iRecordCount; i++)
                         {
